@@ -42,7 +42,6 @@ public class Engine_Simulation: MonoBehaviour
     {
         if(!engineOn)
         {
-            Sound();
             // Zero torque is applied before RPM is cleared so the wheels stop being driven on the
             // same frame the engine turns off.
             ApplyTorque(0);
@@ -59,7 +58,7 @@ public class Engine_Simulation: MonoBehaviour
             ApplyTorque(temp * throttle * (nitroEnabled ? nitroStrength : 1) * gearbox.GetRatio() );
             ApplyRPM();
         }
-            
+        Sound();
     }
 
 /// <summary>
@@ -151,7 +150,7 @@ void GetRPM()
     void ApplyRPM()
     {
         // Diff lock gives every wheel the average absolute speed while each keeps its own
-        // direction sign.
+        // direction sign; a wheel at rest turns forward.
         if(diffLock)
         {
             float temp = 0;
@@ -164,7 +163,7 @@ void GetRPM()
 
             for (int i = 0; i < driveWheels.Length; i++)
             {
-                driveWheels[i].rotationSpeed = temp * (driveWheels[i].rotationSpeed > 0 ? 1 : -1);
+                driveWheels[i].rotationSpeed = temp * (driveWheels[i].rotationSpeed >= 0 ? 1 : -1);
             }
         }
     }

@@ -43,9 +43,8 @@ public class Flywheel: MonoBehaviour
         for (int i = 0; i < wheels.Length; i++)
         {
              float c = a * (wheelInertia/ (flywheelInertia + wheelInertia));
-            // Each wheel keeps its own rotation sign; a stopped wheel is given the negative
-            // direction.
-            wheels[i].rotationSpeed =  c / wheelInertia * (wheels[i].rotationSpeed > 0 ? 1 : -1);
+            // Each wheel keeps its own rotation sign; a stopped wheel turns forward.
+            wheels[i].rotationSpeed =  c / wheelInertia * (wheels[i].rotationSpeed >= 0 ? 1 : -1);
         }
 
        

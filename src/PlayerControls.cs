@@ -168,6 +168,7 @@ public class PlayerControls : MonoBehaviour
         {
             diffLock = !diffLock;
         }
+        Engine.diffLock = diffLock;
 
         Stats();
 

@@ -166,6 +166,7 @@ public class PlayerControls2 : MonoBehaviour
         {
             diffLock = !diffLock;
         }
+        Engine.diffLock = diffLock;
 
         Stats();
 

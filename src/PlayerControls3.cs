@@ -131,10 +131,12 @@ public class PlayerControls3 : MonoBehaviour
         if (Input.GetKeyDown(KeyCode.E) || Input.GetKeyDown(KeyCode.JoystickButton5) || Input.GetAxis("Axis 7") >= 0.5f && lastAxis7 < 0.5f)
         {
             Engine.gearbox.selectedGear += 1;
+            Engine.gearbox.neutral = false;
         }
         if (Input.GetKeyDown(KeyCode.Q) || Input.GetKeyDown(KeyCode.JoystickButton4) || Input.GetAxis("Axis 7") <= -0.5f && lastAxis7 > -0.5f)
         {
             Engine.gearbox.selectedGear -= 1;
+            Engine.gearbox.neutral = false;
         }
         if (Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.JoystickButton1))  // enable "Speed Boost/Nitro" in the engine if LShift or joystick button 1 is pressed.
         {
@@ -183,6 +185,7 @@ public class PlayerControls3 : MonoBehaviour
         {
             diffLock = !diffLock;
         }
+        Engine.diffLock = diffLock;
 
         Stats();
 
