@@ -137,8 +137,6 @@ public class Scene
         controls.breaksController = breaks;
         if (number == 1)
         {
-            engine.gearRatios = new[] { 1f };
-            engine.transmissionRatio = 1f;
             engine.engineSound = Sound(body, 1, loop: true);
             engine.baseRPM = 1000f;
             car.flywheel.gameObject.AddComponent<Flywheel>().wheels = driven;

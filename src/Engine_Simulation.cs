@@ -138,9 +138,6 @@ void GetRPM()
         }
         torque /= driveWheels.Length;
 
-        torque *= GetRatio();
-        
-
         for (int i = 0; i < driveWheels.Length; i++)
         {
            driveWheels[i].motorTorque = torque;

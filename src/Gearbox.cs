@@ -96,8 +96,8 @@ public class Gearbox : MonoBehaviour
             }
         }
 
-        // Stays in the current gear unless the best candidate beats it.
-        if(powerTemp < PowerCurve.Evaluate(transmissionRPM * GetRatio(gear) * (1 + significanceThreshold)))
+        // Stays in the current gear unless the best candidate beats it by significanceThreshold.
+        if(powerTemp < PowerCurve.Evaluate(transmissionRPM * GetRatio(gear)) * (1 + significanceThreshold))
             gearTemp = gear;
 
         // If every gear over-revs, the highest forward gear is chosen.

@@ -110,8 +110,8 @@ public class Gearbox2 : MonoBehaviour
             }
         }
 
-        // Stays in the current gear unless the best candidate beats it.
-        if(powerTemp < PowerCurve.Evaluate(transmissionRPM/GetRatio() * GetRatio(gear) * (1 + significanceThreshold)))
+        // Stays in the current gear unless the best candidate beats it by significanceThreshold.
+        if(powerTemp < PowerCurve.Evaluate(transmissionRPM/GetRatio() * GetRatio(gear)) * (1 + significanceThreshold))
             gearTemp = gear;
 
         // If every gear over-revs, the highest forward gear is chosen.

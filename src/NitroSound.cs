@@ -23,13 +23,14 @@ public class NitroSound : MonoBehaviour
             start.Play();
             playing = true;
         }
-        else if(playing && start.isPlaying)
+        else if(playing && playAudio && start.isPlaying)
         {
             
         }
         else if(playing && !playAudio)
         {
             playing = false;
+            start.Stop();
             sustain.Stop();
             end.Play();
         }

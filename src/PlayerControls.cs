@@ -149,7 +149,7 @@ public class PlayerControls : MonoBehaviour
         }
 
         //On handbrake pressed
-        if (Input.GetKey(KeyCode.Space) || Input.GetKey(KeyCode.JoystickButton1))
+        if (Input.GetKey(KeyCode.Space) || Input.GetKey(KeyCode.JoystickButton0))
         {
             breaksController.handbrake = true;
         }

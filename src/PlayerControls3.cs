@@ -167,7 +167,7 @@ public class PlayerControls3 : MonoBehaviour
             nitroSound.playAudio = false;
         }
 
-        if (Input.GetKey(KeyCode.Space) || Input.GetKey(KeyCode.JoystickButton1)) // enable breaksController handbrake if Space or joystick button 1 is pressed.
+        if (Input.GetKey(KeyCode.Space) || Input.GetKey(KeyCode.JoystickButton0)) // enable breaksController handbrake if Space or joystick button 0 is pressed.
         {
             breaksController.handbrake = true;
         }

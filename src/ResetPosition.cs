@@ -65,8 +65,8 @@ public class ResetPosition : MonoBehaviour
             }
         }
 
-        // resetRecently limits the R key to one reset per press. Falling below depth resets every
-        // frame until the car is back above it.
+        // resetRecently limits R and joystick button 3 to one reset per press. Falling below depth
+        // resets every frame until the car is back above it.
         if (transform.position.y < depth ||
             (resetOnR && Input.GetKey(KeyCode.R) && !resetRecently) ||
             (resetOnR && Input.GetKey(KeyCode.JoystickButton3) && !resetRecently))
@@ -75,7 +75,7 @@ public class ResetPosition : MonoBehaviour
             resetRecently = true;
         }
 
-        if (!Input.GetKey(KeyCode.R))
+        if (!Input.GetKey(KeyCode.R) && !Input.GetKey(KeyCode.JoystickButton3))
         {
             resetRecently = false;
         }

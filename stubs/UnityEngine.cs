@@ -216,7 +216,7 @@ namespace UnityEngine
         public static float Lerp(float a, float b, float t) => a + (b - a) * Math.Clamp(t, 0, 1);
     }
 
-    public enum KeyCode { E, Q, Tab, LeftShift, Space, LeftControl, F, C, R, M, JoystickButton1, JoystickButton3, JoystickButton4, JoystickButton5 }
+    public enum KeyCode { E, Q, Tab, LeftShift, Space, LeftControl, F, C, R, M, JoystickButton0, JoystickButton1, JoystickButton3, JoystickButton4, JoystickButton5 }
 
     public static class Input
     {

@@ -92,6 +92,9 @@ public class JobTests
         Assert.Equal(new[] { "1st Gear", "1st Gear", "1st Gear" }, Gears(scene));
         scene.Run(10, rpm: 600);
         Assert.Equal(new[] { "2nd Gear", "2nd Gear", "2nd Gear" }, Gears(scene));
+        // 1st gives less than 10% more power than 2nd here: it stays.
+        scene.Run(20, rpm: 468);
+        Assert.Equal(new[] { "2nd Gear", "2nd Gear", "2nd Gear" }, Gears(scene));
         scene.Run(20, rpm: 100);
         Assert.Equal(new[] { "1st Gear", "1st Gear", "1st Gear" }, Gears(scene));
 
@@ -166,6 +169,11 @@ public class JobTests
         Assert.Equal(new[] { false, false, true }, car.nitroSound.Select(sound => sound.isPlaying));
         Assert.False(car.nitroExhaust.isPlaying);
         Assert.Equal(torque, car.wheels[2].motorTorque, 1);
+
+        // The gamepad's nitro button doesn't pull the handbrake.
+        scene.Run(1, new[] { KeyCode.JoystickButton1 }, Forward, 300);
+        Assert.All(scene.cars, each => Assert.Equal(new[] { 0f, 0f }, each.wheels.Skip(2).Select(wheel => wheel.brakeTorque)));
+        Assert.True(engine.nitroEnabled);
 
         scene.Run(600, nitro, Forward, 300);
         Assert.False(engine.nitroEnabled);
