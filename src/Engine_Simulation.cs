@@ -83,16 +83,6 @@ float TransmissionControl (float lthrottle)
 
 
 
-float GetRatio()
-{
-    // A negative gear wraps to the last ratio, then modulo keeps it in range; an empty gearRatios
-    // throws here.
-    gear = gear < 0 ? gearRatios.Length - 1 : gear;
-    gear %= gearRatios.Length;
-
-     return gearRatios[gear] * transmissionRatio;
-}
-
 void GetRPM()
 {
     speed = 0;
